@@ -111,7 +111,13 @@ public class RivalCar : CarBehaviour
 
 		Wakeup();
 
-	
+		SetFirstTarget();
+	}
+	/// <summary>
+	/// The first checkpoint of the circuit to chase.
+	/// </summary>
+	protected virtual void SetFirstTarget()
+	{
 		// テストチェックポイント移動
 		GameObject tracePtObj = GameObject.Find("TracePointManager");
 		// A "TracePointManager" object must exist in the scene. initCheckPoint picks the first

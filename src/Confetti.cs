@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Confetti : MonoBehaviour {
+	public void Play() {
+		GetComponent<ParticleSystem>().Play();
+	}
+}

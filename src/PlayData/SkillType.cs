@@ -1,0 +1,9 @@
+namespace PlayData {
+	public enum SkillType {
+		Boost,
+		Bomber,
+		Surfer,
+		HiBoost,
+		Ghost,
+	}
+}
