@@ -41,8 +41,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get { return 480; } }
-		public static int height { get { return 800; } }
+		public static int width { get { return 1136; } }
+		public static int height { get { return 640; } }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
