@@ -102,14 +102,13 @@ public static class Scenes
 		GameObject scroller = Ui("Scroller", back, 0, 60);
 		GameObject range = Ui("SliderCollider", back, 0, 60);
 		range.AddComponent<BoxCollider2D>().size = new Vector2(Screen.width, 300);
-		GameObject master = Obj("StageSelectManager");
-
 		// The swipe starts before the screen that moves it.
 		SwipeManager swipe = Obj("SwipeManager").AddComponent<SwipeManager>();
 		swipe.scrollWall = scroller;
 		swipe.scrollRange = range;
-		swipe.msgReceiveObject = master;
 		swipe.active = true;
+		GameObject master = Obj("StageSelectManager");
+		swipe.msgReceiveObject = master;
 		StageSelectManager select = master.AddComponent<StageSelectManager>();
 
 		select.maincamera = cam.GetComponent<Camera>();

@@ -1779,6 +1779,7 @@ public class GameManager : MonoBehaviour {
 		if (success) {
 			//新記録チェックなど
 			newRecord = missionManager.CompareRecordTime100(currentMissionStage, (int)currentMissionLevel, ((int)(realTimeSec * 100f)));
+			currentHighScore100 = missionManager.LoadRecordTime100(currentMissionStage, (int)currentMissionLevel);
 			if (newRecord) {
 				Trace.Log("New Record", false);
 				theCourseRecord = realTimeSec;
@@ -1788,7 +1789,6 @@ public class GameManager : MonoBehaviour {
 					panel.OnPressRanking();
 				}
 			}
-			currentHighScore100 = missionManager.LoadRecordTime100(currentMissionStage, (int)currentMissionLevel);
 			
 			mainLight.color = new Color(0.58f, 0.58f, 0.58f);
 			
