@@ -51,7 +51,6 @@ public static class Program
 				Host.Frame();
 				break;
 			case "show": Show(); break;
-			case "dbg": Dbg.Dump(); break;
 			case "load": Application.LoadLevel(cmd[1]); Host.Frame(); break;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command " + cmd[0]); break;
