@@ -12,8 +12,8 @@ public static class Prefabs
 
 	public static void Build()
 	{
-		// Eight kinds: the pool holds three of each, enough for the tiles round the car and the row behind.
-		town = new GameObject[8];
+		// Ten kinds: the pool holds three of each, enough for the tiles round the car and the row behind.
+		town = new GameObject[10];
 		for (int i = 0; i < town.Length; i++) town[i] = Town(i + 1, 16 + 2 * (i % 3), i % 3 == 0 ? 1 : i % 2 * 2);
 		special = new GameObject[] { Field(), Pit(), Magma(), Railway(), Pitch() };
 		circuit = new GameObject[] { Road(1, false), Road(2, true) };

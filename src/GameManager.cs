@@ -996,14 +996,13 @@ public class GameManager : MonoBehaviour {
 				attachInst = mapobj;
 			}
 			if (mapobj.chip_Id == id) {
-				returnInst = mapobj;
-
 				/* プレイヤーの隣接タイルにある場合はパス */
 				int checkCol = Mathf.Abs(mapobj.grid_col - player_col);
 				int checkLin = Mathf.Abs(mapobj.grid_line - player_line);
 				if (checkCol <= 1 && checkLin <= 1) {
 					continue;
 				}
+				returnInst = mapobj;
 
 				/* プレイヤーから距離が約2マス分離れていればこの場で返す */
 				float fromPlayer = Vector3.Distance( mapobj.gameObject.transform.position, player.transform.position );

@@ -191,7 +191,7 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) all[i].Box(out min[i], out max[i]);
 
 			// A moving body is pushed out of each solid collider it sinks into: up onto what is
-			// no higher than a step, else along the axis of least overlap.
+			// no higher than a step, else along the axis of least overlap (sideways from a body).
 			for (int i = 0; i < n; i++) {
 				Rigidbody rb = body[i];
 				if (rb == null || rb.isKinematic || all[i].isTrigger) continue;
@@ -201,12 +201,13 @@ namespace UnityEngine
 					if (o.x <= 1e-5f || o.y <= 1e-5f || o.z <= 1e-5f) continue;
 					int axis;
 					float sign;
-					if (min[i].y > min[j].y && max[j].y - min[i].y <= StepHeight) {
+					if (body[j] == null && min[i].y > min[j].y && max[j].y - min[i].y <= StepHeight) {
 						axis = 1;
 						sign = 1f;
 					} else {
-						axis = o.x < o.z ? (o.x < o.y ? 0 : 1) : (o.z < o.y ? 2 : 1);
-						sign = min[i][axis] + max[i][axis] > min[j][axis] + max[j][axis] ? 1f : -1f;
+						// Two bodies part sideways; they don't stack.
+						axis = o.x < o.z ? (o.x < o.y || body[j] != null ? 0 : 1) : (o.z < o.y || body[j] != null ? 2 : 1);
+						sign = min[i][axis] + max[i][axis] >= min[j][axis] + max[j][axis] ? 1f : -1f;
 					}
 					Vector3 push = Vector3.zero;
 					push[axis] = o[axis] * sign;
