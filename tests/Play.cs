@@ -61,6 +61,11 @@ public static class Play
 		Host.Frame();
 	}
 	public static void Wait(float seconds) { Host.Run(seconds); }
+	/// <summary>Runs frames until done holds, or the seconds are up.</summary>
+	public static void Until(Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += Host.FrameTime) Host.Frame();
+	}
 	public static void Tap(float x = 900, float y = 400, float hold = 0.1f)
 	{
 		Host.Touch(x, y);
