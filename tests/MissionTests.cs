@@ -144,16 +144,17 @@ public class MissionTests
 	[Fact]
 	public void TimeUpFailsTheMissionWithoutAMark()
 	{
-		Play.Boot(Play.Coins(0, "", ",3-0,3-1"));
-		Play.Enter(3, "Hard");
-		// Driving about near the start, never reaching the warp.
-		for (int i = 0; i < 26; i++) {
-			Play.Place(Play.Car, i % 2 * 10, -10);
+		Play.Boot();
+		Play.Enter(4);
+		// Held on the start chip and moved about there, never lapping.
+		Play.Car.GetComponent<Rigidbody>().isKinematic = true;
+		for (int i = 0; i < 61; i++) {
+			Play.Place(Play.Car, 3 + i % 3 * 3, 0);
 			Play.Wait(0.9f);
 		}
-		Assert.True(Play.Active("MissionFailed"));
+		Assert.True(Play.Active("MissionFailed"), Play.Gm.deadByReason);
 		Assert.False(Play.Active("MissionClear"));
-		Assert.DoesNotContain("3-2", UserData.clearStageMission);
+		Assert.DoesNotContain("4-0", UserData.clearStageMission);
 		Assert.True(Play.Active("Panel"));
 	}
 

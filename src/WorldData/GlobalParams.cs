@@ -6,7 +6,7 @@ namespace WorldData {
 		public static int mapChipSizeLarge = 60;		// 街・デザインマップのチップ
 		public static int mapChipSizeSmall = 15;		// サーキットのチップ
 		public static float mycar_speed = 20f;			// 自機の推進力
-		public static float mycar_maxThrustBase = 14f;	// 自機の最高速度の基準
+		public static float mycar_maxThrustBase = 20f;	// 自機の最高速度の基準
 		public static float enemy_speed = 11f;
 		public static float enemy_rotSpeed = 108f;
 		public static float gravityScale = 0.1f;		// ルンバの推進力の倍率
