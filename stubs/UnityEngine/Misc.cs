@@ -45,19 +45,16 @@ namespace UnityEngine
 		public static int height { get { return 640; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
+		public Vector2 position;
 	}
 
 	/// <summary>One finger, set by Host; a finger also holds mouse button 0, as on a phone.</summary>
 	public static class Input
 	{
 		static bool want, held, down, up;
-		static Vector2 wantAt, at, last;
+		static Vector2 wantAt, at;
 		internal static void Clear() { want = held = down = up = false; }
 		internal static void Press(Vector2 p) { want = true; wantAt = p; }
 		internal static void Lift() { want = false; }
@@ -66,15 +63,10 @@ namespace UnityEngine
 			down = want && !held;
 			up = !want && held;
 			held = want;
-			last = down ? wantAt : at;
 			if (want) at = wantAt;
 		}
 		public static int touchCount { get { return held || up ? 1 : 0; } }
-		public static Touch GetTouch(int index)
-		{
-			TouchPhase phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : at.x != last.x || at.y != last.y ? TouchPhase.Moved : TouchPhase.Stationary;
-			return new Touch { position = at, deltaPosition = at - last, phase = phase };
-		}
+		public static Touch GetTouch(int index) { return new Touch { position = at }; }
 		public static Vector3 mousePosition { get { return at; } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
@@ -154,7 +146,6 @@ namespace UnityEngine
 			return assets.TryGetValue(path, out o) ? o : null;
 		}
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
 		/// <summary>The object goes; a later Load reads the asset again as a new object.</summary>
 		public static void UnloadAsset(Object asset)
@@ -195,7 +186,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
 		float started = float.NegativeInfinity;
 		List<KeyValuePair<AudioClip, float>> shots = new List<KeyValuePair<AudioClip, float>>();
 		public bool isPlaying { get { return clip != null && (loop || Time.time < started + clip.length); } }
@@ -222,7 +212,6 @@ namespace UnityEngine
 	{
 		public Color backgroundColor;
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public static Camera main {
 			get {
 				GameObject g = Host.Find(o => o.tag == "MainCamera" && o.GetComponent<Camera>() != null);

@@ -36,7 +36,6 @@ namespace UnityEngine
 		{
 			return Host.Clone(original, t => { t.position = position; t.rotation = rotation; });
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null); }
 		public static void Destroy(Object obj, float t = 0f) { Host.Destroy(obj, t); }
 		public static void DontDestroyOnLoad(Object obj) { Host.KeepOnLoad(obj); }
 	}
@@ -77,8 +76,6 @@ namespace UnityEngine
 		internal bool Live { get { return !destroyed && !transform.Root.go.isAsset; } }
 
 		public void SetActive(bool value) { Host.SetActive(this, value); }
-		public bool CompareTag(string t) { return tag == t; }
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
@@ -162,7 +159,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartRoutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return Host.StartRoutine(this, (IEnumerator)Host.Call(this, methodName, null), methodName); }
 		public void StopCoroutine(string methodName) { Host.StopRoutines(this, methodName); }
-		public void StopAllCoroutines() { Host.StopRoutines(this, null); }
 	}
 
 	public enum Space { World = 0, Self = 1 }
@@ -220,7 +216,7 @@ namespace UnityEngine
 			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 		}
 
-		public Transform parent { get { return parentLink; } set { SetParent(value, true); } }
+		public Transform parent { get { return parentLink; } }
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -234,8 +230,6 @@ namespace UnityEngine
 				if (p != null) localScale = Vector3.Scale(scale, new Vector3(1f / p.lossyScale.x, 1f / p.lossyScale.y, 1f / p.lossyScale.z));
 			}
 		}
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public Transform Find(string n) { return children.Find(c => c.name == n); }
 		public Transform FindChild(string n) { return Find(n); }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }

@@ -78,10 +78,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
 		public float distance;
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public class Collision
@@ -146,7 +143,6 @@ namespace UnityEngine
 				if (dist <= maxDistance && dist < hit.distance) {
 					hit.collider = c;
 					hit.distance = dist;
-					hit.point = ray.origin + ray.direction * dist;
 				}
 			}
 			return hit.collider != null;
