@@ -13,15 +13,11 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 	}
 
+	/// <summary>Logs go nowhere; errors are kept in Host.errors (the example prints them).</summary>
 	public static class Debug
 	{
-		public static TextWriter output;
-		public static void Log(object message) { if (output != null) output.WriteLine(message); }
-		public static void LogError(object message)
-		{
-			Host.errors.Add(message + string.Empty);
-			if (output != null) output.WriteLine("Error: " + message);
-		}
+		public static void Log(object message) { }
+		public static void LogError(object message) { Host.errors.Add(message + string.Empty); }
 	}
 
 	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
