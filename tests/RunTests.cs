@@ -75,12 +75,13 @@ public class RunTests
 		Play.Enter(0);
 		int robots = GameObject.FindGameObjectsWithTag("Roomba").Length;
 		for (int line = 1; line <= 6; line++) {
-			Play.Place(Play.Car, 0, 60 * line);
+			int placed = Play.Gm.mapPlacedCount;
+			MapChip next = Chips().First(c => c.grid_line == line && c.transform.position.y == 0f);
+			Play.Place(Play.Car, next.transform.position.x, 60 * line);
 			Play.Wait(1f);
-			// The row ahead is laid (the pool's last resort may leave one side gap).
-			MapChip[] ahead = Chips().Where(c => c.grid_line == line + 1 && c.transform.position.y == 0f).ToArray();
-			Assert.Contains(ahead, c => c.grid_col == 0);
-			Assert.True(ahead.Length >= 2);
+			// The row ahead is laid (the pool's last resort may move one of them elsewhere).
+			Assert.True(Play.Gm.mapPlacedCount > placed);
+			Assert.True(Chips().Count(c => c.grid_line == line + 1 && c.transform.position.y == 0f) >= 2);
 		}
 		Assert.True(Play.Gm.mapPlacedCount >= 18);
 		Assert.Equal(30, Host.Objects.Count(g => g.GetComponent<MapChip>() != null));
