@@ -14,15 +14,21 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;
-		string save = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
-		Host.Init(save, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
-		Scenes.Register();
-		Host.Start("title");
-		Host.Frame();
+		Start(Path.GetFullPath(args.Length > 0 ? args[0] : "save"));
 		Console.WriteLine("commands: wait S | touch X Y | release | drag X1 Y1 X2 Y2 | click NAME | show | load SCENE | quit");
 		string line;
 		while ((line = Console.ReadLine()) != null && Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries))) { }
 		PlayerPrefs.Save();
+	}
+
+	/// <summary>Starts at "title" and returns once the stage select has started: no input reaches it before.</summary>
+	public static void Start(string save)
+	{
+		Host.Init(save, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+		Scenes.Register();
+		Host.Start("title");
+		while (Application.loadedLevelName == "title") Host.Frame();
+		Host.Frame();
 	}
 
 	static int errorsShown;
@@ -47,7 +53,10 @@ public static class Program
 			case "click":
 				Button button = Visible<Button>().FirstOrDefault(b => b.name == cmd[1] && b.interactable);
 				if (button == null) Console.WriteLine("no button " + cmd[1] + " to press");
-				else button.onClick.Invoke();
+				else {
+					// The engine logs a handler's exception and plays on.
+					try { button.onClick.Invoke(); } catch (Exception e) { Debug.LogError(cmd[1] + ": " + e); }
+				}
 				Host.Frame();
 				break;
 			case "show": Show(); break;

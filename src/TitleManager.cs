@@ -25,6 +25,7 @@ public class TitleManager : MonoBehaviour {
 		UserData.clearStageMission = PlayerPrefs.GetString("passed");
 		UserData.highscore = LocalData.GetIntData("highscore");
 
+		ControllerCenter.soundManager.PlayBgm("bgmhome");
 		Application.LoadLevel("gameselect");
 	}
 }

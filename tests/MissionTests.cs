@@ -14,10 +14,6 @@ public class MissionTests
 			Play.Place(Play.Car, cheese.transform.position.x, cheese.transform.position.z);
 		}
 	}
-	static bool Sounding(string clip)
-	{
-		return Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()).SelectMany(a => a.Playing()).Contains(clip);
-	}
 
 	[Fact]
 	public void TheMissionIsShownAtTheStartWithItsPoliceOrNone()
@@ -138,7 +134,7 @@ public class MissionTests
 		Play.Enter(3, "Hard");
 		Play.Until(() => Play.Active("MissionClear"), 15f);
 		Assert.True(Play.Active("MissionClear"));
-		Assert.True(Sounding("rewardy"));
+		Assert.True(Play.Sounding("rewardy"));
 	}
 
 	[Fact]

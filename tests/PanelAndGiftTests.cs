@@ -11,10 +11,6 @@ public class PanelAndGiftTests
 		Play.Press("GiveUp");
 		Play.Wait(2.5f);
 	}
-	static bool Sounding(string clip)
-	{
-		return Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()).SelectMany(a => a.Playing()).Contains(clip);
-	}
 
 	[Fact]
 	public void ThePanelComesUpWithFlagsFromThePlayCount()
@@ -54,7 +50,7 @@ public class PanelAndGiftTests
 		Play.Press("Sound");
 		Assert.Equal(0, UserData.soundVolume);
 		Assert.True(Play.Get<Image>("SoundOff").enabled && !Play.Get<Image>("SoundOn").enabled);
-		Assert.False(Sounding("bgm0"));
+		Assert.False(Play.Sounding("bgm0"));
 		Play.Press("Sound");
 		Assert.Equal(100, UserData.soundVolume);
 		Assert.True(Play.Get<Image>("SoundOn").enabled);
@@ -65,10 +61,10 @@ public class PanelAndGiftTests
 		Assert.False(Play.Active("HelpPopup"));
 
 		Play.Press("Home");
-		Assert.True(Sounding("push_hi"));
+		Assert.True(Play.Sounding("push_hi"));
 		Play.Wait(1f);
 		Assert.Equal("gameselect", Application.loadedLevelName);
-		Assert.True(Sounding("bgmhome"));
+		Assert.True(Play.Sounding("bgmhome"));
 	}
 
 	[Fact]

@@ -19,7 +19,7 @@ public static class Play
 	static string save;
 	static Dictionary<FieldInfo, object> statics;
 
-	public static void Boot(Dictionary<string, string> prefs = null, bool keepSave = false)
+	public static void Boot(Dictionary<string, string> prefs = null, bool keepSave = false, float settle = 1f)
 	{
 		if (!keepSave) {
 			save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -38,11 +38,8 @@ public static class Play
 			}
 		}
 		foreach (var s in statics) s.Key.SetValue(null, s.Value is System.Collections.IList && !(s.Value is Array) ? Activator.CreateInstance(s.Value.GetType()) : s.Value);
-		Host.Init(save, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
-		Scenes.Register();
-		Host.Start("title");
-		Host.Frame();
-		Host.Run(1f);
+		Program.Start(save);
+		Host.Run(settle);
 	}
 	public static Dictionary<string, string> Coins(int coins, string unlocked = "", string passed = "")
 	{
@@ -59,6 +56,10 @@ public static class Play
 	{
 		Host.Objects.First(g => g.name == name && g.activeInHierarchy && g.GetComponent<Button>() != null).GetComponent<Button>().onClick.Invoke();
 		Host.Frame();
+	}
+	public static bool Sounding(string clip)
+	{
+		return Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()).SelectMany(a => a.Playing()).Contains(clip);
 	}
 	public static void Wait(float seconds) { Host.Run(seconds); }
 	/// <summary>Runs frames until done holds, or the seconds are up.</summary>

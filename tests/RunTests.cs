@@ -30,7 +30,7 @@ public class RunTests
 		Play.Wait(0.5f);
 		Assert.True(Play.Active("GiveUp"));
 		Assert.True(Play.Get<PlayerController>(Play.Car.name).accelOn);
-		Assert.Contains("bgm0", Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()).SelectMany(a => a.Playing()));
+		Assert.True(Play.Sounding("bgm0"));
 	}
 
 	[Fact]

@@ -24,6 +24,17 @@ public class StartAndSelectTests
 	}
 
 	[Fact]
+	public void TheFirstCommandFindsTheStageSelectStartedWithItsMusic()
+	{
+		Play.Boot(settle: 0f);
+		Assert.True(Play.Sounding("bgmhome"));
+		Program.Run(new[] { "click", "Stage1" });
+		Assert.Empty(Host.errors);
+		Play.Wait(0.5f);
+		Assert.True(Play.Seen("LevelSelect"));
+	}
+
+	[Fact]
 	public void SwipeMovesByPagesAndSnapsToAStage()
 	{
 		Play.Boot();
@@ -125,12 +136,10 @@ public class StartAndSelectTests
 	public void PanelSwitchesSoundOpensHelpShowsTheBoardAndGoesHome()
 	{
 		Play.Boot();
-		SoundManager sound = ControllerCenter.soundManager;
-		sound.PlayBgm("bgmhome");
 		Play.Press("Sound");
 		Assert.Equal(0, UserData.soundVolume);
 		Assert.True(Play.Get<Image>("SoundOff").enabled);
-		Assert.DoesNotContain("bgmhome", sound.GetComponents<AudioSource>().SelectMany(a => a.Playing()));
+		Assert.False(Play.Sounding("bgmhome"));
 		Play.Press("Sound");
 		Assert.Equal(100, UserData.soundVolume);
 		Assert.True(Play.Get<Image>("SoundOn").enabled);
