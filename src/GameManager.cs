@@ -1445,6 +1445,7 @@ public class GameManager : MonoBehaviour {
 		
 		//プレイ情報
 		timeSec = 0;
+		zenkaiPlayerPos = Vector3.zero;
 		addTimeX = 0;
 		cheeseGetTime = Time.time;
 		cheeseGetNum = 0;
@@ -1681,10 +1682,8 @@ public class GameManager : MonoBehaviour {
 			realTimeText.text = timeUtil.MakeMinSecFormatTime(realTimeRemain);
 			
 			description = missionManager.GetDescription(currentMissionStage, currentMissionLevel);
-			// This overwrites the global enemy count, so a later endless run keeps the last
-			// mission's number.
-			GlobalParams.maxEnemyNum = missionManager.GetNumberOfEnemy(currentMissionStage, currentMissionLevel);
 		}
+		GlobalParams.maxEnemyNum = missionManager.GetNumberOfEnemy(currentMissionStage, currentMissionLevel);
 
 		missionInfoBar.SetDescription(description);
 		

@@ -32,6 +32,14 @@ public class MissionTests
 		Play.Enter(4);
 		Play.Wait(3f);
 		Assert.Empty(Police());
+
+		// An endless run after it has its own police.
+		Play.Press("GiveUp");
+		Play.Wait(2.5f);
+		Play.Press("Home");
+		Play.Wait(1f);
+		Play.Enter(0);
+		Assert.Equal(3, Police().Length);
 	}
 
 	[Fact]

@@ -203,10 +203,12 @@ public class PartsTests
 	public void WidgetsDragHideAndCallBack()
 	{
 		Play.Boot();
-		uTools.uDragObject drag = Make<uTools.uDragObject>("Card", new Vector3(100, 100, 0));
+		uTools.uDragObject drag = Make<uTools.uDragObject>("Handle", Vector3.zero);
+		drag.target = (RectTransform)Make<UnityEngine.UI.Image>("Card", new Vector3(100, 100, 0)).transform;
 		drag.OnDrag(new PointerEventData { delta = new Vector2(10, -5) });
 		Play.Wait(0.1f);
-		Assert.Equal(new Vector3(110, 95, 0), drag.transform.localPosition);
+		Assert.Equal(new Vector3(110, 95, 0), drag.target.localPosition);
+		Assert.Equal(Vector3.zero, drag.transform.localPosition);
 
 		MissionInfoBar bar = Make<MissionInfoBar>("Bar", Vector3.zero);
 		bar.ShowInSecond(1f);

@@ -204,6 +204,14 @@ public class RunTests
 		Assert.True(Play.Car.GetComponent<PlayerController>().accelOn);
 		Play.Wait(1f);
 		Assert.True(Play.Car.transform.position.z > 5f);
+
+		// Each run checks its own way from the start: the last run's five-second spot is not the mark.
+		Play.Wait(4f);
+		Play.Press("GiveUp");
+		Play.Wait(2f);
+		Play.Press("Retry");
+		Play.Wait(6f);
+		Assert.Equal(string.Empty, Play.Gm.deadByReason);
 	}
 
 	[Fact]

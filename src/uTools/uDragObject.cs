@@ -43,7 +43,7 @@ namespace uTools
             Vector3 pos = cacheTarget.localPosition;
 
             var to = pos + new Vector3(eventData.delta.x, eventData.delta.y, 0);
-            uTweenPosition.Begin(gameObject, pos, to, 0.02f, 0);
+            uTweenPosition.Begin(cacheTarget.gameObject, pos, to, 0.02f, 0);
         }
     }
 
