@@ -91,12 +91,13 @@ public class MissionTests
 		Play.Enter(4, "Normal");
 		float[][] corners = { new[] { 45f, 0f }, new[] { 45f, 30f }, new[] { 0f, 30f } };
 		foreach (float[] c in corners) Play.Place(Play.Car, c[0], c[1]);
+		Assert.Equal("0", Play.Text("MissionGet"));
+		Play.Place(Play.Car, 0, 0);
 		Assert.Equal(1, Play.Gm.nowLapCount);
 		Assert.Equal("1", Play.Text("MissionGet"));
-		Play.Place(Play.Car, 0, 0);
-		foreach (float[] c in corners.Take(2)) Play.Place(Play.Car, c[0], c[1]);
+		foreach (float[] c in corners) Play.Place(Play.Car, c[0], c[1]);
 		Assert.False(Play.Active("MissionClear"));
-		Play.Place(Play.Car, 0, 30);
+		Play.Place(Play.Car, 0, 0);
 		Play.Wait(0.5f);
 		Assert.Equal(2, Play.Gm.nowLapCount);
 		Assert.True(Play.Active("MissionClear"));

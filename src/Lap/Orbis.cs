@@ -3,11 +3,13 @@ using System.Collections.Generic;
 
 namespace Lap {
 	/// <summary>
-	/// Added to the circuit's must-pass chips. Once the player has entered every one of them, a
-	/// lap is done and GameManager records it; then the marks start over.
+	/// Added to the circuit's must-pass chips. The first one the player enters is the start; back
+	/// there having entered every other one, a lap is done and GameManager records it; then the
+	/// marks start over.
 	/// </summary>
 	public class Orbis : MonoBehaviour {
 		static List<Orbis> orbits = new List<Orbis>();
+		static Orbis start;
 		static int laps;
 		bool passed;
 
@@ -15,6 +17,7 @@ namespace Lap {
 			// 新しいコースの最初のチップで周回数をリセット
 			if (orbits.Count == 0) {
 				laps = 0;
+				start = null;
 			}
 			orbits.Add(this);
 		}
@@ -24,11 +27,14 @@ namespace Lap {
 		}
 
 		void OnTriggerEnter(Collider collider) {
-			if (passed || collider.tag != "Player") {
+			if (collider.tag != "Player") {
 				return;
 			}
+			if (start == null) {
+				start = this;
+			}
 			passed = true;
-			if (orbits.Exists(o => !o.passed)) {
+			if (this != start || orbits.Exists(o => !o.passed)) {
 				return;
 			}
 			orbits.ForEach(o => o.passed = false);
