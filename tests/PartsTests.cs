@@ -155,6 +155,17 @@ public class PartsTests
 	}
 
 	[Fact]
+	public void ACarPressedIntoABuildingsCornerIsPushedOutSidewaysNotDownThroughTheFloor()
+	{
+		Play.Boot();
+		Play.Enter(0);
+		Transform block = Play.Gm.currentMapChip.transform.Find("Block");
+		float half = block.GetComponent<BoxCollider>().size.x / 2;
+		Play.Place(Play.Car, block.position.x + half - 0.02f, block.position.z - half + 0.16f, 0.05f);
+		Assert.True(Play.Car.transform.position.y > -0.01f);
+	}
+
+	[Fact]
 	public void TheCatalogueRatesBuysAndDescribesItsCars()
 	{
 		VehicleInfo info = new VehicleInfo();

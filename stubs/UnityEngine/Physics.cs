@@ -201,8 +201,10 @@ namespace UnityEngine
 						axis = 1;
 						sign = 1f;
 					} else {
-						// Two bodies part sideways; they don't stack.
-						axis = o.x < o.z ? (o.x < o.y || body[j] != null ? 0 : 1) : (o.z < o.y || body[j] != null ? 2 : 1);
+						// Two bodies part sideways; they don't stack. A fixed box pushes down only a body
+						// mostly under it, not one beside it on the floor.
+						bool side = body[j] != null || (min[i].y + max[i].y > 2 * min[j].y && min[i].y + max[i].y < min[j].y + max[j].y);
+						axis = o.x < o.z ? (o.x < o.y || side ? 0 : 1) : (o.z < o.y || side ? 2 : 1);
 						sign = min[i][axis] + max[i][axis] >= min[j][axis] + max[j][axis] ? 1f : -1f;
 					}
 					Vector3 push = Vector3.zero;
