@@ -84,9 +84,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject;
-		public Collider collider;
-		public Rigidbody rigidbody;
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public static class Physics
@@ -264,8 +261,8 @@ namespace UnityEngine
 				Tell(p.a, message, p.b);
 				if (p.a && p.b) Tell(p.b, message, p.a);
 			} else {
-				Tell(p.a, "OnCollisionEnter", new Collision { gameObject = p.b.gameObject, collider = p.b, rigidbody = p.b.attachedRigidbody });
-				if (p.a && p.b) Tell(p.b, "OnCollisionEnter", new Collision { gameObject = p.a.gameObject, collider = p.a, rigidbody = p.a.attachedRigidbody });
+				Tell(p.a, "OnCollisionEnter", new Collision { gameObject = p.b.gameObject });
+				if (p.a && p.b) Tell(p.b, "OnCollisionEnter", new Collision { gameObject = p.a.gameObject });
 			}
 		}
 		static void Tell(Collider c, string message, object arg)
