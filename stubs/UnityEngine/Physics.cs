@@ -40,7 +40,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour { }
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 offset;
 		public Vector2 size = new Vector2(1, 1);
 	}
 
@@ -283,9 +282,8 @@ namespace UnityEngine
 				BoxCollider2D c = g.GetComponent<BoxCollider2D>();
 				if (c == null || !c.enabled) continue;
 				Vector3 s = g.transform.lossyScale, p = g.transform.position;
-				float cx = p.x + c.offset.x * s.x, cy = p.y + c.offset.y * s.y;
 				float hx = Math.Abs(c.size.x * s.x) / 2f, hy = Math.Abs(c.size.y * s.y) / 2f;
-				if (Math.Abs(point.x - cx) <= hx && Math.Abs(point.y - cy) <= hy) return c;
+				if (Math.Abs(point.x - p.x) <= hx && Math.Abs(point.y - p.y) <= hy) return c;
 			}
 			return null;
 		}
