@@ -40,7 +40,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour { }
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 offset;
 		public Vector2 size = new Vector2(1, 1);
 	}
 
@@ -84,9 +83,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject;
-		public Collider collider;
-		public Rigidbody rigidbody;
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public static class Physics
@@ -201,8 +197,10 @@ namespace UnityEngine
 						axis = 1;
 						sign = 1f;
 					} else {
-						// Two bodies part sideways; they don't stack.
-						axis = o.x < o.z ? (o.x < o.y || body[j] != null ? 0 : 1) : (o.z < o.y || body[j] != null ? 2 : 1);
+						// Two bodies part sideways; they don't stack. A fixed box pushes down only a body
+						// mostly under it, not one beside it on the floor.
+						bool side = body[j] != null || (min[i].y + max[i].y > 2 * min[j].y && min[i].y + max[i].y < min[j].y + max[j].y);
+						axis = o.x < o.z ? (o.x < o.y || side ? 0 : 1) : (o.z < o.y || side ? 2 : 1);
 						sign = min[i][axis] + max[i][axis] >= min[j][axis] + max[j][axis] ? 1f : -1f;
 					}
 					Vector3 push = Vector3.zero;
@@ -262,8 +260,8 @@ namespace UnityEngine
 				Tell(p.a, message, p.b);
 				if (p.a && p.b) Tell(p.b, message, p.a);
 			} else {
-				Tell(p.a, "OnCollisionEnter", new Collision { gameObject = p.b.gameObject, collider = p.b, rigidbody = p.b.attachedRigidbody });
-				if (p.a && p.b) Tell(p.b, "OnCollisionEnter", new Collision { gameObject = p.a.gameObject, collider = p.a, rigidbody = p.a.attachedRigidbody });
+				Tell(p.a, "OnCollisionEnter", new Collision { gameObject = p.b.gameObject });
+				if (p.a && p.b) Tell(p.b, "OnCollisionEnter", new Collision { gameObject = p.a.gameObject });
 			}
 		}
 		static void Tell(Collider c, string message, object arg)
@@ -284,9 +282,8 @@ namespace UnityEngine
 				BoxCollider2D c = g.GetComponent<BoxCollider2D>();
 				if (c == null || !c.enabled) continue;
 				Vector3 s = g.transform.lossyScale, p = g.transform.position;
-				float cx = p.x + c.offset.x * s.x, cy = p.y + c.offset.y * s.y;
 				float hx = Math.Abs(c.size.x * s.x) / 2f, hy = Math.Abs(c.size.y * s.y) / 2f;
-				if (Math.Abs(point.x - cx) <= hx && Math.Abs(point.y - cy) <= hy) return c;
+				if (Math.Abs(point.x - p.x) <= hx && Math.Abs(point.y - p.y) <= hy) return c;
 			}
 			return null;
 		}
