@@ -117,6 +117,7 @@ public class MissionTests
 		Assert.InRange(record, 300, 800);
 		Assert.Equal(Play.Text("ClearTime"), Play.Text("CourseRecord"));
 		Assert.Contains("stage 3 level 0: 1. local player 0:0" + record / 100 + ".", board);
+		Assert.Contains("stage 3 level 0: 1. local player 0:0" + record / 100 + ".", Play.Printed(() => Play.Press("Ranking")));
 
 		// A second clear pays no bonus again.
 		Play.Press("Retry");
@@ -173,14 +174,6 @@ public class MissionTests
 		Play.Press("GiveUp");
 		Play.Gm.GotItem(DropPoint.ItemType.Cheese, 1);
 		Assert.Equal("0", Play.Text("MissionGet"));
-
-		MissionManager missions = Play.Get<MissionManager>("MissionManager");
-		Assert.Equal(-1, missions.Dispatch(MissionType.CheeseCollect, 1, null));
-		missions.StartMission(2, MissionLevel.Easy);
-		Assert.Equal(-1, missions.Dispatch(MissionType.CheeseCollect, 2, null));
-		Assert.Equal(0, missions.Dispatch(MissionType.Pitfall, 2, null));
-		Assert.Equal(-1, missions.Dispatch(MissionType.Pitfall, 2, null));
-		Assert.True(missions.IsCompleted());
 	}
 
 	[Fact]

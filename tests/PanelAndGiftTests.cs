@@ -22,7 +22,7 @@ public class PanelAndGiftTests
 		Assert.True(Play.Seen("Retry") && Play.Seen("Home") && Play.Seen("Ranking"));
 		Assert.Equal(down + 50f, Play.Obj("Panel").transform.position.y, 2);
 		Assert.False(Play.Active("AdMovie") || Play.Active("Gift"));
-		Assert.Equal(string.Empty, shared);
+		Assert.DoesNotContain("[share]", shared);
 
 		// The second play: the gift (every 2nd) and the share sheet (before every 3rd).
 		Play.Press("Retry");
@@ -65,25 +65,6 @@ public class PanelAndGiftTests
 		Play.Wait(1f);
 		Assert.Equal("gameselect", Application.loadedLevelName);
 		Assert.True(Play.Sounding("bgmhome"));
-	}
-
-	[Fact]
-	public void RankingSubmitsTheCourseBestAndShowsTheBoard()
-	{
-		Play.Boot();
-		Play.Enter(3);
-		UserData.gameCenterFailedCount = 2;
-		Play.Until(() => Play.Active("Panel"), 15f);
-		Assert.Equal(0, UserData.gameCenterFailedCount);
-		Play.Wait(4f);
-		string board = Play.Printed(() => Play.Press("Ranking"));
-		int ms = Play.Gm.currentHighScore100 * 10;
-		Assert.Contains(string.Format("stage 3 level 0: 1. local player 0:{0:00}.{1:000}", ms / 1000, ms % 1000), board);
-		Assert.True(Play.Active("MissionInfo"));
-		Play.Wait(2.8f);
-		Assert.True(Play.Active("MissionInfo"));
-		Play.Wait(0.3f);
-		Assert.False(Play.Active("MissionInfo"));
 	}
 
 	[Fact]

@@ -148,10 +148,12 @@ public class PartsTests
 		Renderer[] walls = Host.Objects.Where(g => g.GetComponent<InvisibleWall>() != null).Select(g => g.GetComponent<Renderer>()).ToArray();
 		Assert.Equal(2, walls.Count(w => w.enabled));
 		Assert.Equal(4, walls.Count(w => !w.enabled));
-		Play.Car.transform.rotation = Quaternion.Euler(0, 270, 0);
-		Play.Place(Play.Car, 80, 0);
+		// Driven into the hidden wall at the edge, the car stays on the field.
+		Play.Car.transform.rotation = Quaternion.identity;
+		Play.Place(Play.Car, 100, 10);
 		Play.Wait(2f);
-		Assert.True(Play.Car.transform.position.x > 30f);
+		Assert.InRange(Play.Car.transform.position.z, 25f, 30f);
+		Assert.Equal(string.Empty, Play.Gm.deadByReason);
 	}
 
 	[Fact]

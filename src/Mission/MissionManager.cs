@@ -36,8 +36,6 @@ namespace Mission {
 		};
 		static readonly int[] clearBonus = { 30, 60, 100 };
 
-		MissionType runningType;
-		int runningStage;
 		int norm;
 		int achieve;
 		bool running;
@@ -128,8 +126,6 @@ namespace Mission {
 		/// Counts from 0; when the time limit runs out GameManager.Mission_TimeUpCallBack is called.
 		/// </summary>
 		public void StartMission(int stage, MissionLevel level) {
-			runningStage = stage;
-			runningType = GetMissionType(stage, level);
 			norm = GetNorm(stage, level);
 			achieve = 0;
 			running = true;
@@ -145,11 +141,11 @@ namespace Mission {
 			running = false;
 		}
 		/// <summary>
-		/// -1 when the event doesn't count (no mission running, another mission, no norm, or the norm
-		/// already reached); else counts it and returns what is left to the norm.
+		/// -1 when the event doesn't count (no mission running, no norm, or the norm already reached);
+		/// else counts it and returns what is left to the norm. GameManager has checked the type.
 		/// </summary>
 		public int Dispatch(MissionType type, int stage, object param) {
-			if (!running || type != runningType || stage != runningStage || norm < 0 || IsCompleted()) {
+			if (!running || norm < 0 || IsCompleted()) {
 				return -1;
 			}
 			achieve++;

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	public enum Ease { Linear, OutQuad, OutElastic, OutBounce }
+	public enum Ease { OutQuad, OutElastic, OutBounce }
 	public delegate void TweenCallback();
 
 	public class Tween
@@ -36,7 +36,6 @@ namespace DG.Tweening
 		float Eased(float t)
 		{
 			switch (ease) {
-				case Ease.Linear: return t;
 				case Ease.OutElastic: return (float)(Math.Pow(2, -10 * t) * Math.Sin((t * 10 - 0.75) * (2 * Math.PI / 3)) + 1);
 				case Ease.OutBounce:
 					if (t < 1 / 2.75f) return 7.5625f * t * t;

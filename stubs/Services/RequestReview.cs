@@ -1,14 +1,8 @@
-// Store review prompt stand-in (not the store): it records that it was asked. No review happens,
-// so the game's key isRate is left as it is.
-using UnityEngine;
+// Store review prompt stand-in (not the store): it prints that the prompt was asked. No review
+// happens, so the game's key isRate is left as it is.
+using System;
 
 public static class RequestReview
 {
-	static int asked;
-
-	public static void remind()
-	{
-		asked++;
-		Debug.Log("[review] prompt asked " + asked);
-	}
+	public static void remind() { Console.WriteLine("[review] the store's review prompt was asked"); }
 }

@@ -1,13 +1,11 @@
-// Share sheet stand-in (not the phone's share sheet): sharing prints the text; the screenshot
-// icon only keeps its state.
+// Share sheet stand-in (not the phone's share sheet): sharing prints the text; there is no
+// screenshot icon to show.
 using System;
 using UnityEngine;
 
 public class SnsController : MonoBehaviour
 {
-	bool iconShown;
-
 	public void Share(string text) { Console.WriteLine("[share] " + text); }
-	public void ShowScreenShotIcon() { iconShown = true; }
-	public void HideScreenShotIcon() { iconShown = false; }
+	public void ShowScreenShotIcon() { }
+	public void HideScreenShotIcon() { }
 }

@@ -362,7 +362,7 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject root = CloneTree(source, null, map);
 			root.name = source.name + "(Clone)";
-			if (place != null) place(root.transform);
+			place(root.transform);
 			foreach (Object o in map.Values) {
 				if (o is MonoBehaviour) Remap(o, map);
 			}
@@ -427,7 +427,7 @@ namespace UnityEngine
 		}
 		internal static void CancelInvoke(MonoBehaviour b, string name)
 		{
-			invokes.RemoveAll(t => t.owner == (object)b && (name == null || t.name == name));
+			invokes.RemoveAll(t => t.owner == (object)b && t.name == name);
 		}
 		static void RunInvokes()
 		{

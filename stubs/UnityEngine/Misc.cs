@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static void LogError(object message) { Host.errors.Add(message + string.Empty); }
 	}
 
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
 	public static class Application
 	{

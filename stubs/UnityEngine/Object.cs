@@ -31,7 +31,6 @@ namespace UnityEngine
 
 		internal Object CloneShallow() { Object o = (Object)MemberwiseClone(); o.Renew(); return o; }
 
-		public static Object Instantiate(Object original) { return Host.Clone(original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Host.Clone(original, t => { t.position = position; t.rotation = rotation; });
@@ -49,7 +48,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
@@ -154,7 +152,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartRoutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return Host.StartRoutine(this, (IEnumerator)Host.Call(this, methodName, null), methodName); }
