@@ -1453,8 +1453,8 @@ public class GameManager : MonoBehaviour {
 		readyCheckPoint = true;
 		nowCheckPoint = null;
 		deadByReason = string.Empty;
-		// maxEnemy is reset here and then set again by Mission_Prepare, which may change
-		// GlobalParams.maxEnemyNum for mission stages.
+		// maxEnemy is reset here and then set again by Mission_Prepare, which sets
+		// GlobalParams.maxEnemyNum from the stage's mission.
 		maxEnemy = GlobalParams.maxEnemyNum;
 		level = 0;
 		
