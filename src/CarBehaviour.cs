@@ -501,8 +501,8 @@ public class CarBehaviour : MonoBehaviour
     {
         Vector3 vel;
         vel = rb.velocity;
-        float spd = vel.magnitude;
-        // Speed magnitude and y velocity are kept, and the horizontal direction is forced along
+        float spd = new Vector3(vel.x, 0f, vel.z).magnitude;
+        // Horizontal speed and y velocity are kept, and the horizontal direction is forced along
         // the valance forward.
         vel.x = spd * valance.transform.forward.normalized.x;
         vel.z = spd * valance.transform.forward.normalized.z;

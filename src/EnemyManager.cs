@@ -146,19 +146,20 @@ public class EnemyManager:MonoBehaviour{
 			, Quaternion.identity) as GameObject;
 		var pPos = playerObject.gameObject.transform;
 		obj.transform.LookAt (pPos);
-		enemyCount++;
 
 		PoliceCar tmp = obj.GetComponent<PoliceCar> ();
 		if (tmp != null) {
+			enemyCount++;
 			tmp.Attach (gameObject, playerObject);
 			tmp.SetLevel (level);// Set Init Level
 			enemyList.Add (tmp);
 
 			var dist = Vector3.Distance (pPos.position, obj.transform.position);
-			// A police car spawned within a tenth of a chip from the player is pushed 10 units.
+			// A police car spawned within a tenth of a chip from the player is pushed 10 units along
+			// the player's heading.
 			if (dist <= mapChipSize / 10.0f) {
 				Trace.Log ("近っ");
-				obj.transform.Translate (pPos.forward * 10.0f);
+				obj.transform.Translate (pPos.forward * 10.0f, Space.World);
 			}
 
 		} else {

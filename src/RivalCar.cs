@@ -60,7 +60,7 @@ public class RivalCar : CarBehaviour
 	}
 
 	/// <summary>
-	/// Game clock: Time.time minus the gap set by the latest Wakeup. Wait, stop and run timers all
+	/// Game clock: Time.time minus the paused time that each Wakeup adds up. Wait, stop and run timers all
 	/// use this clock so that paused time is skipped.
 	/// </summary>
 	internal float GetNowTime()
@@ -98,8 +98,8 @@ public class RivalCar : CarBehaviour
 		_rotSpeed = WorldData.GlobalParams.enemy_rotSpeed;
 
 		freeRunTime = Time.time;
-		// lastPauseTime equals Time.time here, so the Wakeup call below sets totalGap to about
-		// zero.
+		// lastPauseTime equals Time.time here, so the Wakeup call below adds about zero to
+		// totalGap.
 		lastPauseTime = Time.time;
 		bornTime = Time.time;
 		totalGap = 0.0f;
@@ -132,7 +132,7 @@ public class RivalCar : CarBehaviour
 	/// </summary>
 	public void Wakeup()
 	{
-		totalGap = Time.time - lastPauseTime;
+		totalGap += Time.time - lastPauseTime;
 		stat = ChaseStatus.Chase;
         isRest = false;
 	}
@@ -253,8 +253,9 @@ public class RivalCar : CarBehaviour
 			}
 		}
 
-		// Staying within 0.1 of lastPos for more than 5 game-clock seconds destroys the car. A
-		// stopTimeStart of 0 means no timing is running.
+		// Staying within 0.1 of lastPos for more than 5 game-clock seconds destroys the car, and
+		// lastPos moves on whenever the car gets further. A stopTimeStart of 0 means no timing is
+		// running.
 		diff = Vector3.Distance(lastPos,transform.position);
 		if( diff <= 0.1f )
 		{
@@ -272,6 +273,7 @@ public class RivalCar : CarBehaviour
 		else
 		{
 			stopTimeStart = 0.0f;
+			lastPos = transform.position;
 		}
 
 
@@ -317,7 +319,7 @@ public class RivalCar : CarBehaviour
 			if( Mathf.Abs(lastDistanceFromPlayer - nowDistance) < 3.0f )
 			{
 				DebugUtil.Trace.Log("うごけよ！");
-				transform.rotation.SetLookRotation(Vector3.back);
+				transform.rotation = Quaternion.LookRotation(Vector3.back);
 	
 			}
 			float posGap = Vector3.Distance(lastCheckPos,transform.position);

@@ -36,15 +36,15 @@ public class SpecGauge : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Lights one star every second fixed step. count is raised before indexing, so indexes 1
-	/// through val light up, capped at the last star.
+	/// Lights one star every second fixed step. count is raised before indexing, so indexes 0
+	/// through val - 1 light up, capped at the last star.
 	/// </summary>
 	void FixedUpdate() {
 		if(count>val) return;
 		if(frameTick++%2==0) {
 			if(count++>=val) return;
-			if(count>=stars.Length) count=stars.Length-1;
-			stars[count].SetActive(true);
+			if(count>stars.Length) count=stars.Length;
+			stars[count-1].SetActive(true);
 		}
 	}
 }

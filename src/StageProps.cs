@@ -11,6 +11,7 @@ public class StageProps : MonoBehaviour
 	private bool reachGoal = false;
 
 	private bool hitByPlayer = false;
+	private bool resetting = false;
     private Rigidbody rb;
 
     void Awake()
@@ -28,21 +29,24 @@ public class StageProps : MonoBehaviour
         life = 3;
         hitByPlayer = false;
         reachGoal = false;
+        resetting = false;
     }
 
     public void OnEnable()
     {
-		// Home pose is taken again on every enable, and Reset returns here.
+		// Home pose is taken again on every enable, and Reset returns here. Disabling stops a
+		// queued reset, so a new one may be queued.
 		orgPosition = gameObject.transform.localPosition;
 		orgRotation = gameObject.transform.localRotation;
+		resetting = false;
     }
 
 	void Update()
 	{
-		// Runs every frame while below -10, so several delayed resets can queue before the first
-		// one runs.
-		if( gameObject.transform.position.y < -10.0f )
+		// Below -10 one delayed reset is queued, and Reset allows the next.
+		if( gameObject.transform.position.y < -10.0f && !resetting )
 		{
+			resetting = true;
 			DelayReset(5.0f);
 		}
 	}

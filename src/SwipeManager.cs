@@ -94,8 +94,8 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 						startPos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 					}
 					holdPos = startPos;
-					// At the first panel, positive drags are blocked. At the last panel, negative
-					// drags are blocked.
+					// At the first panel, drags toward the previous panel are blocked: positive on the
+					// side axis, negative on the long axis. At the last panel, the other sign is blocked.
 					if (currentPoint <= 0) {
 						lockSwipe = 1;
 					} else if (currentPoint == maxPoint) {
@@ -146,9 +146,9 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 							}
 						} else if (sideOrLong == 2) {
 						dis = nowPos.y - holdPos.y;//calculate distance
-							if (lockSwipe == 1 && dis > 0) {
+							if (lockSwipe == 1 && dis < 0) {
 								dis = 0;
-							} else if (lockSwipe == 2 && dis < 0) {
+							} else if (lockSwipe == 2 && dis > 0) {
 								dis = 0;
 							}
 							holdPos.y = nowPos.y;//updating hold position
@@ -182,13 +182,13 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 						} else if (sideOrLong == 2) {
 							float num = endPos.y - startPos.y;//distance
 							if (num < 0) {
-								// Long axis, with interval 10: a drag of 6 down gives 1 step and a
-								// drag of 3 gives 0, because this rounding goes toward zero.
+								// Long axis, with interval 10: a drag of 6 down gives 1 step back and
+								// a drag of 3 gives 0, because this rounding goes toward zero.
 								moveobs = (Mathf.FloorToInt (num * -1 / interval*2 ));
 							} else if (num >= 0) {
 								moveobs = (Mathf.CeilToInt (num * -1 / interval*2 ));
 							}
-							currentPoint += moveobs;
+							currentPoint -= moveobs;
 							moveobs = 0;
 						}
 						if (currentPoint < 0) {//the valid index
@@ -239,8 +239,8 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 						}
 						currentPoint += moveobs;
 						// Only the side axis sets this, so the swipe-start message is sent only
-						// for side swipes. Its sign matches the change in index.
-						directionChange = moveobs;
+						// for side swipes. It is the change in index once clamped.
+						directionChange = Mathf.Clamp(currentPoint, 0, maxPoint) - (currentPoint - moveobs);
 						moveobs = 0;
 					} else if (sideOrLong == 2) {
 						float num = endPos.y - startPos.y;//distance
@@ -249,7 +249,7 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 						} else if (num >= 0) {
 							moveobs = (Mathf.CeilToInt (num * -1 / interval*2 ));
 						}
-						currentPoint += moveobs;
+						currentPoint -= moveobs;
 						moveobs = 0;
 					}
 					if (currentPoint < 0) {//the valid index

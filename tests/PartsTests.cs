@@ -31,6 +31,14 @@ public class PartsTests
 			Play.Wait(0.05f);
 		}
 		Assert.Equal(new[] { 1, 2, 3, 4 }, route);
+		// Its lifetime leaves out the time it is paused, however often.
+		float life = rival.TotalLifetime;
+		for (int i = 0; i < 2; i++) {
+			rival.Pause();
+			Play.Wait(1f);
+			rival.Wakeup();
+		}
+		Assert.InRange(rival.TotalLifetime, life - 0.1f, life + 0.1f);
 
 		rival.transform.position = new Vector3(rival.transform.position.x, -0.5f, rival.transform.position.z);
 		Play.Wait(0.1f);
@@ -102,6 +110,10 @@ public class PartsTests
 		ball.position = new Vector3(0, -11, 0);
 		Play.Wait(5.5f);
 		Assert.Equal(new Vector2(home.x, home.z), new Vector2(ball.localPosition.x, ball.localPosition.z));
+		// Back home, it can be kicked away again.
+		ball.position = new Vector3(0, 1, 20);
+		Play.Wait(0.5f);
+		Assert.True(ball.position.z > 18f);
 	}
 
 	[Fact]
@@ -204,12 +216,15 @@ public class PartsTests
 		Play.Wait(0.05f);
 		gauge.SetValue(3, 1);
 		Play.Wait(0.03f);
-		Assert.Equal(new[] { false, true, false, false, false }, gauge.stars.Select(s => s.activeSelf));
+		Assert.Equal(new[] { true, false, false, false, false }, gauge.stars.Select(s => s.activeSelf));
 		Play.Wait(0.3f);
-		Assert.Equal(new[] { false, true, true, true, false }, gauge.stars.Select(s => s.activeSelf));
+		Assert.Equal(new[] { true, true, true, false, false }, gauge.stars.Select(s => s.activeSelf));
 		gauge.SetValue(1, 1);
 		Play.Wait(0.3f);
-		Assert.True(gauge.stars[3].activeSelf);
+		Assert.True(gauge.stars[2].activeSelf);
+		gauge.SetValue(5, 2);
+		Play.Wait(0.3f);
+		Assert.All(gauge.stars, s => Assert.True(s.activeSelf));
 	}
 
 	[Fact]

@@ -151,6 +151,16 @@ public class RunTests
 		Play.Wait(15f);
 		Assert.Equal("LEVEL 2", Play.Text("Level"));
 		Assert.Equal(1, Play.Gm.level);
+
+		// A police car spawned at the car's side is moved ten ahead along the car's heading.
+		Play.Car.transform.position = new Vector3(0.5f, 0.25f, 0f);
+		Play.Car.transform.rotation = Quaternion.identity;
+		bool ahead = false;
+		for (int i = 0; i < 50 && !ahead; i++) {
+			Vector3 at = ControllerCenter.enemyManager.CreateEnemy(Play.Gm.enemyPrefabs[0], 0, 0, 1).transform.position;
+			ahead = Vector3.Distance(at, new Vector3(0f, 0.25f, 10f)) < 0.01f;
+		}
+		Assert.True(ahead);
 	}
 
 	[Fact]

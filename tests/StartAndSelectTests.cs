@@ -54,6 +54,32 @@ public class StartAndSelectTests
 		Play.Wait(1f);
 		Assert.Equal(8, select.currentPos);
 		Assert.False(Play.Get<Image>("ArrowR").enabled);
+
+		// On the long axis, with the panels stacked downward, a drag up brings the next panels:
+		// on release, and when the finger leaves the range.
+		GameObject wall = new GameObject("Wall");
+		for (int i = 0; i < 3; i++) {
+			Transform panel = new GameObject("Page" + i).transform;
+			panel.SetParent(wall.transform);
+			panel.position = new Vector3(0, -100 * i, 0);
+		}
+		GameObject range = new GameObject("Range");
+		range.transform.position = new Vector3(100, 100, 0);
+		range.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
+		SwipeManager swipe = new GameObject("LongSwipe").AddComponent<SwipeManager>();
+		swipe.scrollWall = wall;
+		swipe.scrollRange = range;
+		swipe.sideOrLong = 2;
+		swipe.active = true;
+		Play.Wait(0.1f);
+		Program.Run(new[] { "drag", "100", "60", "100", "120" });
+		Play.Wait(1f);
+		Assert.Equal(1, swipe.currentPoint);
+		Assert.Equal(100f, wall.transform.position.y, 1);
+		Program.Run(new[] { "drag", "100", "100", "100", "260" });
+		Play.Wait(1f);
+		Assert.Equal(2, swipe.currentPoint);
+		Assert.Equal(200f, wall.transform.position.y, 1);
 	}
 
 	[Fact]
