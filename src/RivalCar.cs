@@ -60,8 +60,8 @@ public class RivalCar : CarBehaviour
 	}
 
 	/// <summary>
-	/// Game clock: Time.time minus the paused time that each Wakeup adds up. Wait, stop and run timers all
-	/// use this clock so that paused time is skipped.
+	/// Game clock: Time.time minus the paused time that each Wakeup adds up. Wait, stop and run
+	/// timers all use this clock so that paused time is skipped.
 	/// </summary>
 	internal float GetNowTime()
 	{

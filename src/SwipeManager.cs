@@ -94,8 +94,9 @@ public class SwipeManager : MonoBehaviour {//按x方向平移的swipe
 						startPos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 					}
 					holdPos = startPos;
-					// At the first panel, drags toward the previous panel are blocked: positive on the
-					// side axis, negative on the long axis. At the last panel, the other sign is blocked.
+					// At the first panel, drags toward the previous panel are blocked: positive on
+					// the side axis, negative on the long axis. At the last panel, the other sign is
+					// blocked.
 					if (currentPoint <= 0) {
 						lockSwipe = 1;
 					} else if (currentPoint == maxPoint) {
