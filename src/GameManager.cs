@@ -367,7 +367,7 @@ public class GameManager : MonoBehaviour {
 		soundManager.SetStageBgm(PlayData.UserData.select_stageNo, sndReq.asset);
 		
 		string vehicleName = "Vehicle_" + PlayData.UserData.current_vehicle.ToString();
-		ResourceRequest req = FromResources.LoadAsync<GameObject>(vehicleName);
+		ResourceRequest req = Resources.LoadAsync<GameObject>(vehicleName);
 		while (!req.isDone) {
 			yield return null;
 		}
