@@ -77,7 +77,7 @@ public class CarBehaviour : MonoBehaviour
 
 
 // Ghost Object
-    protected GameObject valance;
+    protected GameObject vehicleVelocity;
     protected GameObject ghost;
     protected GameObject majorObj;
 
@@ -100,7 +100,7 @@ public class CarBehaviour : MonoBehaviour
         hp = 100;
 
         rb.centerOfMass = new Vector3(0, 0, 0.2f);
-        valance = GameObject.Find("VehicleVelocity");
+        vehicleVelocity = GameObject.Find("VehicleVelocity");
         ghost = GameObject.Find("VehicleGhost") as GameObject;
         majorObj = gameObject;
     }
@@ -420,7 +420,7 @@ public class CarBehaviour : MonoBehaviour
             transform.rotation = qt;
 
             ghost.transform.rotation = qt;
-            valance.transform.rotation = qt;
+            vehicleVelocity.transform.rotation = qt;
 
         }
     }
@@ -455,7 +455,7 @@ public class CarBehaviour : MonoBehaviour
             transform.rotation = qt;
 
             ghost.transform.rotation = qt;
-            valance.transform.rotation = qt;
+            vehicleVelocity.transform.rotation = qt;
 
         }
     }
@@ -475,11 +475,11 @@ public class CarBehaviour : MonoBehaviour
                 rb.AddRelativeForce(Vector3.forward * (new_speed * -0.072f), ForceMode.Impulse);
             }
 
-            // Only the ghost is turned here. A skid starts when the valance heading differs from
-            // the car by over 42 degrees. DeltaAngle handles the 0/360 wrap.
+            // Only the ghost is turned here. A skid starts when the vehicleVelocity heading differs
+            // from the car by over 42 degrees. DeltaAngle handles the 0/360 wrap.
             ghost.transform.Rotate(new Vector3(0, steer, 0));
             float carRot = transform.eulerAngles.y;
-            float vRot = valance.transform.eulerAngles.y;
+            float vRot = vehicleVelocity.transform.eulerAngles.y;
 
             float deltaRot = Mathf.Abs(Mathf.DeltaAngle(carRot, vRot));
 
@@ -503,9 +503,9 @@ public class CarBehaviour : MonoBehaviour
         vel = rb.velocity;
         float spd = new Vector3(vel.x, 0f, vel.z).magnitude;
         // Horizontal speed and y velocity are kept, and the horizontal direction is forced along
-        // the valance forward.
-        vel.x = spd * valance.transform.forward.normalized.x;
-        vel.z = spd * valance.transform.forward.normalized.z;
+        // the vehicleVelocity forward.
+        vel.x = spd * vehicleVelocity.transform.forward.normalized.x;
+        vel.z = spd * vehicleVelocity.transform.forward.normalized.z;
 
         rb.velocity = vel;
     }

@@ -1232,11 +1232,11 @@ public class GameManager : MonoBehaviour {
 			if (mapType == FieldMapType.EndlessMap) {
 				result = enemyManager.CreateEnemy(enemyObj, player_col, player_line, playerPt);
 			} else {
-				int bancho_flag = Random.Range(0,100);
+				int spawnRoll = Random.Range(0,100);
 				// The chance of spawning behind the player starts at 70% and drops by 5% per
 				// level, down to 0 by level 14. Circuit maps always spawn behind.
-				int highlevelMally = Mathf.Max(0, 70 - level * 5);
-				if (bancho_flag < highlevelMally || mapType == FieldMapType.Circuit) {
+				int behindChance = Mathf.Max(0, 70 - level * 5);
+				if (spawnRoll < behindChance || mapType == FieldMapType.Circuit) {
 					//後ろ配置
 					result = enemyManager.CreateEnemyBehind(enemyObj);
 					name = "Generous";

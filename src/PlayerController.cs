@@ -34,7 +34,7 @@ public class PlayerController : CarBehaviour
 		isBack = false;
 		rb.velocity = Vector3.zero;
 		ghost.transform.rotation = transform.rotation;
-		valance.transform.rotation = transform.rotation;
+		vehicleVelocity.transform.rotation = transform.rotation;
 	}
 
 	public void BootPlayer()
@@ -77,7 +77,7 @@ public class PlayerController : CarBehaviour
 		transform.rotation = to;
 		Vector3 run = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
 		if (run.magnitude > 0.5f) {
-			valance.transform.rotation = Quaternion.LookRotation(run);
+			vehicleVelocity.transform.rotation = Quaternion.LookRotation(run);
 		}
 	}
 
