@@ -101,7 +101,7 @@ public class CarBehaviour : MonoBehaviour
 
         rb.centerOfMass = new Vector3(0, 0, 0.2f);
         vehicleVelocity = GameObject.Find("VehicleVelocity");
-        ghost = GameObject.Find("VehicleGhost") as GameObject;
+        ghost = GameObject.Find("VehicleGhost");
         majorObj = gameObject;
     }
 

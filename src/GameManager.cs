@@ -549,7 +549,7 @@ public class GameManager : MonoBehaviour {
 			//Place
 			Vector3 pos = ColLinToPosition(col,line);
 			GameObject mapobj = Instantiate(mapchip, pos, Quaternion.identity) as GameObject;
-			mapobj.transform.Rotate(new Vector3(0,(float)rot,0));
+			mapobj.transform.Rotate(new Vector3(0,rot,0));
 			mapobj.name = "fieldChip_" + instCounter;
 			mapobj.tag = "Map";
 			MapChip mapInstance = mapobj.GetComponent<MapChip>();
@@ -725,7 +725,7 @@ public class GameManager : MonoBehaviour {
 		
 		Transform playertf = player.transform;
 		Vector3 alongPos = player.transform.position
-			+ (playertf.forward * ((float)mapChipSize / 2f * 0.8f));
+			+ (playertf.forward * (mapChipSize / 2f * 0.8f));
 		GameObject ojyama = Instantiate(rootObj,
 			new Vector3(alongPos.x,symboleHeight,alongPos.z),
 			Quaternion.identity) as GameObject;
@@ -738,7 +738,7 @@ public class GameManager : MonoBehaviour {
 		
 		Transform playertf = player.transform;
 		Vector3 alongPos = player.transform.position
-			+ (-playertf.forward * ((float)mapChipSize / 2f * 0.8f));
+			+ (-playertf.forward * (mapChipSize / 2f * 0.8f));
 		GameObject ojyama = Instantiate(rootObj,
 			new Vector3(alongPos.x,symboleHeight,alongPos.z),
 			Quaternion.identity) as GameObject;
@@ -940,7 +940,7 @@ public class GameManager : MonoBehaviour {
 				
 				Vector3 rayOrigin = player.transform.position;
 				Vector3 rayDirection = player.transform.forward;
-				float distance = (float)mapChipSize / 4f;
+				float distance = mapChipSize / 4f;
 				Ray ray = new Ray( rayOrigin, rayDirection );
 				//敵あり
 				if (Physics.Raycast(ray, out hit, distance, 1024)) {
@@ -1074,8 +1074,8 @@ public class GameManager : MonoBehaviour {
 		// This converts a world position to a grid cell. The half-chip offset rounds to the
 		// nearest cell centre. With a chip size of 40, x=55 gives floor(35/40)+1 = 1, and x=-15
 		// gives floor(-35/40)+1 = 0.
-		int x = (int)(Mathf.FloorToInt((pos.x - (mapChipSize / 2)) / mapChipSize) + 1);
-		int z = (int)(Mathf.FloorToInt((pos.z - (mapChipSize / 2)) / mapChipSize) + 1);
+		int x = Mathf.FloorToInt((pos.x - (mapChipSize / 2)) / mapChipSize) + 1;
+		int z = Mathf.FloorToInt((pos.z - (mapChipSize / 2)) / mapChipSize) + 1;
 		return new Vector2(x, z);
 	}
 	/**
@@ -1102,7 +1102,7 @@ public class GameManager : MonoBehaviour {
 	 * @(int no)=リストのナンバー, (obj)=マップチップのオブジェクト
 	 */
 	public void ChangeCurrentMap(int no, MapChip mc, GameObject obj) {
-		Vector2 prePos = new Vector2((float)player_col,(float)player_line);
+		Vector2 prePos = new Vector2(player_col,player_line);
 		Vector2 curPos = PositionToColLin(obj.transform.position);
 		int enemySurroundDir = GetDirFromGrid(prePos, curPos);
 		
@@ -1133,7 +1133,7 @@ public class GameManager : MonoBehaviour {
 			Vector3 tilt = DirToNormalVector(i);
 			
 			//配置位置が空いているか確認
-			Vector3 crossPos = obj.transform.position + (tilt * (float)mapChipSize);
+			Vector3 crossPos = obj.transform.position + (tilt * mapChipSize);
 			// The second probe point catches a tile already sitting a little further out.
 			Vector3 crossPos2 = obj.transform.position + (tilt * (mapChipSize * 1.25f));
 			
@@ -1692,7 +1692,7 @@ public class GameManager : MonoBehaviour {
 		//比較用クリア最短記録 
 		int course100 = missionManager.LoadRecordTime100(currentMissionStage, (int)currentMissionLevel);
 		// Records are stored as hundredths. A stored 0 means no record yet.
-		theCourseRecord = (float)course100 / 100f;
+		theCourseRecord = course100 / 100f;
 	}
 	
 	//ミッションを開始する。

@@ -111,7 +111,7 @@ public class PanelController : MonoBehaviour {
 			if(!manager.IsGameReady()) return;	// General pause
 			var tm=Input.GetTouch(0);
 			Vector2 tp=new Vector2(tm.position.x,tm.position.y);
-			float rate=(float)tp.y/(float)Screen.height;
+			float rate=tp.y/Screen.height;
 			if(rate>0.25f) {
 				initial=false;
 				Off();

@@ -165,21 +165,21 @@ public class RivalCar : CarBehaviour
 	{
 		// Example: level 10 adds 13.5 to enemy_speed, the result is capped at 24.5, then varied by
 		// ±5%.
-		_speed = WorldData.GlobalParams.enemy_speed+ ((float)level * 1.35f);
+		_speed = WorldData.GlobalParams.enemy_speed+ (level * 1.35f);
 		_speed = Mathf.Min(_speed,24.5f);
 		_speed *= Random.Range(0.95f,1.05f);
 
 		// Turn speed is raised only above level 3 and never beyond 215.
 		if( level > 3 )
 		{
-			_rotSpeed = WorldData.GlobalParams.enemy_rotSpeed + ((float)level * 2.0f);
+			_rotSpeed = WorldData.GlobalParams.enemy_rotSpeed + (level * 2.0f);
 			_rotSpeed = Mathf.Clamp(_rotSpeed,WorldData.GlobalParams.enemy_rotSpeed,215.0f);
 		}
 		// How far ahead of the target the car aims. Level 10 gives 4 units along the target's
 		// forward.
-		nowTargetAdjust = (4.0f * ((float)level / 10.0f) );
+		nowTargetAdjust = (4.0f * (level / 10.0f) );
 		// Level 3 gives 7 seconds between stuck checks. Level 5 and up stays at 5. Then ±5%.
-		runLimit = Mathf.Max(10 - ((float)level),5.0f);
+		runLimit = Mathf.Max(10 - level,5.0f);
 		runLimit *= Random.Range(0.95f,1.05f);
 	}
 	public override void Fatal(string reason = "")
